@@ -5,6 +5,16 @@ namespace lantavia.experimental.MidnightEvader
     {
         static void Main(string[] args)
         {
+            // "editor" as the first word starts the tool that records the song's timings instead.
+            if (args.Length > 0 && args[0] == "editor")
+            {
+                using (MidnightEvaderEditor editor = new MidnightEvaderEditor())
+                {
+                    editor.Run();
+                }
+                return;
+            }
+
             // The using block releases the game's resources after Run returns or throws.
             using (MidnightEvader game = new MidnightEvader())
             {
