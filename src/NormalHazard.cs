@@ -76,7 +76,7 @@ namespace lantavia.experimental.MidnightEvader
         public override void Draw(SpriteBatch sb)
         {
             // Drawn at PIX_SCALE with the padding trimmed; x and y stay in unscaled game pixels.
-            sb.Draw(texture, new Rectangle((int)(x * MidnightEvader.PIX_SCALE), (int)(y * MidnightEvader.PIX_SCALE), (int)((texture.Width - PADDING) * MidnightEvader.PIX_SCALE), (int)((texture.Height - PADDING) * MidnightEvader.PIX_SCALE)), Color.White);
+            sb.Draw(texture, new Rectangle((int)(x * MidnightEvader.PIX_SCALE), (int)(y * MidnightEvader.PIX_SCALE), (int)((texture.Width - DOUBLE_PADDING) * MidnightEvader.PIX_SCALE), (int)((texture.Height - DOUBLE_PADDING) * MidnightEvader.PIX_SCALE)), Color.White);
         }
     }
 }
