@@ -125,6 +125,7 @@ namespace lantavia.experimental.MidnightEvader {
                     hmi.extra = properties;
                     hazards.Add(hmi);
                 } while(!sr.EndOfStream);
+                sr.Close();
             }
 
             // Update spawns hazards by walking this array once in order, so it must be sorted by
