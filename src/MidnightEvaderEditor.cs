@@ -160,8 +160,8 @@ namespace lantavia.experimental.MidnightEvader
                 if (newState.IsKeyDown(Keys.Right))
                 {
                     // Section markers start with "#" and use the raw play position without the
-                    // start offset.
-                    writer.WriteLine("# <<<<<<<<<< " + label + ": " + MediaPlayer.PlayPosition.TotalSeconds + " >>>>>>>>>>");
+                    // start offset. An empty label, as right after a pause, is written as "Default".
+                    writer.WriteLine("# <<<<<<<<<< " + (label.Length == 0 ? "Default" : label) + ": " + MediaPlayer.PlayPosition.TotalSeconds + " >>>>>>>>>>");
                 }
             }
 
