@@ -18,7 +18,7 @@ namespace lantavia.experimental.MidnightEvader
 
         public Rectangle bb;
 
-        public abstract void Move(double gameTime);
+        public abstract void Move(double seconds);
 
         public abstract void Move(GameTime gameTime);
 
