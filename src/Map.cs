@@ -33,7 +33,7 @@ namespace lantavia.experimental.MidnightEvader {
 
         public Map() {
             hazardsActive = new LinkedList<Hazard>();
-            worldBB = new Rectangle(0, 0, 640, 360);
+            worldBB = new Rectangle(0, 0, MidnightEvader.SCREEN_WIDTH, MidnightEvader.SCREEN_HEIGHT);
         }
 
         public void Reset() {
@@ -55,14 +55,14 @@ namespace lantavia.experimental.MidnightEvader {
         }
 
         public void LoadContent(Game game) {
-            int floorW_scaled = (int)(640 * MidnightEvader.PIX_SCALE);
+            int floorW_scaled = (int)(MidnightEvader.SCREEN_WIDTH * MidnightEvader.PIX_SCALE);
             int floorH_scaled = (int)(FLOOR_THICKNESS * MidnightEvader.PIX_SCALE);
 
             sb = new SpriteBatch(game.GraphicsDevice);
             floor = game.Content.Load<Texture2D>("floor");
             hazardTex = game.Content.Load<Texture2D>("normal_hazard");
 
-            dest = new Rectangle(0, (int)(320 * MidnightEvader.PIX_SCALE), floorW_scaled, floorH_scaled);
+            dest = new Rectangle(0, (int)(MidnightEvader.FLOOR_LEVEL * MidnightEvader.PIX_SCALE), floorW_scaled, floorH_scaled);
 
             List<HazardMetaInfo> hazards = new List<HazardMetaInfo>();
 

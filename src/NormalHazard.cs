@@ -36,15 +36,15 @@ namespace lantavia.experimental.MidnightEvader
             {
                 // extra[0] is a block column or row; each block is 32 px and the 24 px box sits 4
                 // px inside it.
-                x = extra[0] * 32 + PADDING;
+                x = extra[0] * MidnightEvader.BLOCK_SIDE + PADDING;
                 // Starts one block above the screen so it slides in rather than popping up.
-                y = -32f;
+                y = -MidnightEvader.BLOCK_SIDE;
             }
             else
             {
-                y = extra[0] * 32 + PADDING;
+                y = extra[0] * MidnightEvader.BLOCK_SIDE + PADDING;
                 // Starts at the right edge of the 640 px field and moves left.
-                x = 640f;
+                x = MidnightEvader.SCREEN_WIDTH;
             }
         }
 

@@ -275,7 +275,7 @@ namespace lantavia.experimental.MidnightEvader {
             // Grounded with no matching key held: extra drag, 4 + 3 = 7 per second, so the player
             // stops faster than while running.
             if (state == PlayerState.StoppingLeft || state == PlayerState.StoppingRight) {
-                airResistance += 3;
+                airResistance += FRICTION;
             }
 
             // Drag proportional to speed: at 60 frames per second and a factor of 4, about 6.7% of
@@ -289,14 +289,14 @@ namespace lantavia.experimental.MidnightEvader {
             if(bb.Left < 0) {
 	            x = 0;
 	            xSpeed = 0;
-            } else if(bb.Right > 640) {
-	            x = 640-bb.Width;
+            } else if(bb.Right > MidnightEvader.SCREEN_WIDTH) {
+	            x = MidnightEvader.SCREEN_WIDTH-bb.Width;
 	            xSpeed = 0;
             }
             // Floor line at 320, the top of the floor drawn by Map. Landing is only detected here,
             // so grounded stays false until the box first crosses it.
-            if(bb.Bottom > 320) {
-	            y = 320-bb.Height;
+            if(bb.Bottom > MidnightEvader.FLOOR_LEVEL) {
+	            y = MidnightEvader.FLOOR_LEVEL-bb.Height;
 	            ySpeed = 0;
 	            grounded = true;
             }

@@ -55,7 +55,7 @@ namespace lantavia.experimental.MidnightEvader {
                 for(int i = need_n - drops.Count; i > 0; i--) {
                     BloodDrop d = new BloodDrop(blood, sb);
                     // Multiplied by PIX_SCALE here, while BloodDrop.Draw scales again.
-                    float x = 640f * MidnightEvader.PIX_SCALE * (float)rand.NextDouble();
+                    float x = MidnightEvader.SCREEN_WIDTH * MidnightEvader.PIX_SCALE * (float)rand.NextDouble();
                     d.Move(x, 0);
                     drops.AddLast(d);
                 }
