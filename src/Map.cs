@@ -161,7 +161,6 @@ namespace lantavia.experimental.MidnightEvader {
 
             }
 
-            LinkedListNode<Hazard> next;
             LinkedListNode<Hazard> curr = hazardsActive.First;
             while(curr != null) {
                 Hazard h = curr.Value;
@@ -171,8 +170,7 @@ namespace lantavia.experimental.MidnightEvader {
                 // they stay in the list and keep moving.
                 if(h.bb.Top > worldBB.Bottom
                 || h.bb.Right < worldBB.Left) {
-                    next = curr.Next;
-                    curr = next;
+                    curr = curr.Next;
                     continue;
                 }
 
@@ -180,8 +178,7 @@ namespace lantavia.experimental.MidnightEvader {
                     player.isDead = true;
                 }
 
-                next = curr.Next;
-                curr = next;
+                curr = curr.Next;
             }
         }
 

@@ -284,12 +284,12 @@ namespace lantavia.experimental.MidnightEvader
                     int skip = 64;
                     // Bar width leaves 1 px per bin for a gap; the loop adds that px back as
                     // spacing between bars.
-                    int width = -1 + unchecked((int)Math.Round(SCREEN_WIDTH * PIX_SCALE / (vis.Frequencies.Count - skip)));
+                    int width = -1 + (int)Math.Round(SCREEN_WIDTH * PIX_SCALE / (vis.Frequencies.Count - skip));
                     for (int a = skip; a < vis.Frequencies.Count; a++)
                     {
                         // Bars rise from FLOOR_LEVEL; a frequency value of 1 fills the full 320 px
                         // height.
-                        spriteBatch.Draw(redpix, new Rectangle((a - skip) * width + (a - skip), (int)((FLOOR_LEVEL - (int)((float)FLOOR_LEVEL * vis.Frequencies[a])) * PIX_SCALE), width, (int)((float)FLOOR_LEVEL * vis.Frequencies[a] * PIX_SCALE)), Color.White);
+                        spriteBatch.Draw(redpix, new Rectangle((a - skip) * width + (a - skip), (int)((FLOOR_LEVEL - (int)(FLOOR_LEVEL * vis.Frequencies[a])) * PIX_SCALE), width, (int)(FLOOR_LEVEL * vis.Frequencies[a] * PIX_SCALE)), Color.White);
                     }
 
                     spriteBatch.End();
