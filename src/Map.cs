@@ -66,7 +66,7 @@ namespace lantavia.experimental.MidnightEvader {
 
             List<HazardMetaInfo> hazards = new List<HazardMetaInfo>();
 
-            string[] lines;
+            string[] fields;
             double launchTime;
             int hazardType;
             int[] properties;
@@ -94,24 +94,24 @@ namespace lantavia.experimental.MidnightEvader {
                         continue;
                     }
 
-                    lines = line.Split(';');
+                    fields = line.Split(';');
                     // The time is parsed with "." as the decimal separator in every culture, so
                     // the files read the same way on any locale.
                     System.Globalization.NumberFormatInfo nfi = (System.Globalization.NumberFormatInfo)System.Globalization.NumberFormatInfo.CurrentInfo.Clone();
                     nfi.NumberDecimalSeparator = ".";
-                    if(!double.TryParse(lines[0], System.Globalization.NumberStyles.Float, nfi, out launchTime)) {
+                    if(!double.TryParse(fields[0], System.Globalization.NumberStyles.Float, nfi, out launchTime)) {
                         continue;
                     }
                     // Launch times become relative to the music start, to match
                     // MediaPlayer.PlayPosition.
                     launchTime -= MidnightEvader.MUSIC_START_TIME;
-                    if(lines.Length < 2 || !int.TryParse(lines[1], out hazardType)) {
+                    if(fields.Length < 2 || !int.TryParse(fields[1], out hazardType)) {
                         continue;
                     }
-                    properties = new int[lines.Length - 2];
+                    properties = new int[fields.Length - 2];
                     bool failed = false;
-                    for(int i = 2; i < lines.Length; i++) {
-                        if(!int.TryParse(lines[i], out properties[i - 2])) {
+                    for(int i = 2; i < fields.Length; i++) {
+                        if(!int.TryParse(fields[i], out properties[i - 2])) {
                             failed = true;
                             break;
                         }
